@@ -26,7 +26,7 @@ public class Fade25DNetTests
 
     static double Area(double[] c) => ((c[3] - c[0]) * (c[7] - c[1]) - (c[6] - c[0]) * (c[4] - c[1])) / 2;
 
-    // a 10 by 10 border with a 2 by 2 hole, a breakline and inner points, all on z = x + y
+    // a 10 by 10 border with a 2 by 2 hole, a breakline and points in and out, all on z = x + y
     static List<double[]> Square(bool bGenerateMesh)
     {
         TrCreate();
@@ -42,6 +42,7 @@ public class Fade25DNetTests
         TrSetVincleSeg(1, 2, 3, 3, 8, 11);
         TrSetPoint(2, 7, 9);
         TrSetPoint(8, 3, 11);
+        TrSetPoint(12, 5, 17);
         Assert.Equal(Status.SUCCESS, TrTriangulate());
         var t = Triangles(TrGetTrianglesCount(), TrGetVtxTriangleAt, (x, y) => x + y);
         Assert.Equal(96, t.Sum(Area), 9);
