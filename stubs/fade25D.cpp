@@ -76,13 +76,13 @@ template<class F> std::vector<V> clip(const std::vector<V>& p, F f)
     return r;
 }
 
-// fans p into triangles, returns their area, and adds those with volume times nSign > 0 to dVolume and t
-double fan(const std::vector<V>& p, double nSign, double& dVolume, std::vector<V>& t)
+// fans p into triangles, returns their area, and adds those with volume times dSign > 0 to dVolume and t
+double fan(const std::vector<V>& p, double dSign, double& dVolume, std::vector<V>& t)
 {
     double dArea = 0;
     for (size_t i = 2; i < p.size(); i++)
     {
-        double a = std::fabs(area(p[0], p[i - 1], p[i])), v = nSign * a * (p[0].d + p[i - 1].d + p[i].d) / 3;
+        double a = std::fabs(area(p[0], p[i - 1], p[i])), v = dSign * a * (p[0].d + p[i - 1].d + p[i].d) / 3;
         dArea += a;
         if (v > 0)
         {
